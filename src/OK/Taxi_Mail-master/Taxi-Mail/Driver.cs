@@ -73,7 +73,7 @@ namespace Taxi_Mail
 
         private void btnInsert_Click(object sender, EventArgs e)
         {
-            System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(@"Data Source=.\SQLEXPRESS;AttachDbFilename=|DataDirectory|\Taxi.MDF;Integrated Security=True;User Instance=True");
+            System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["TaxiConnectionString"].ConnectionString);
             System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand();
             int num = 0;
             if ((((((this.name_DriverTextBox.Text == "") || (this.familiTextBox.Text == "")) || ((this.typeMachinTextBox.Text == "") || (this.modelMachinTextBox.Text == ""))) || ((this.colorTextBox.Text == "") || (this.pelakTextBox.Text == ""))) || (this.commentTextBox.Text == "")))
@@ -115,7 +115,7 @@ namespace Taxi_Mail
             }
             else
             {
-                System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(@"Data Source=.\SQLEXPRESS;AttachDbFilename=|DataDirectory|\Taxi.MDF;Integrated Security=True;User Instance=True");
+                System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["TaxiConnectionString"].ConnectionString);
                 System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand();
                 connection.Open();
                 command.Connection = connection;
