@@ -46,7 +46,9 @@ namespace Taxi_Mail
 
         private void Driver_Load(object sender, EventArgs e)
         {
+            this.dataGridView1.DataSource = null;
             this.driverTableAdapter.Fill(this.taxiDataSet.Driver);
+            this.dataGridView1.DataSource = this.driverBindingSource;
         }
 
         private static byte[] ConvertImageToByteArray(Image imageToConvert, System.Drawing.Imaging.ImageFormat formatOfImage)
@@ -99,7 +101,9 @@ namespace Taxi_Mail
             }
             connection.Close();
             this.name_DriverTextBox.Text = this.familiTextBox.Text = this.typeMachinTextBox.Text = this.modelMachinTextBox.Text = this.colorTextBox.Text = this.pelakTextBox.Text = this.commentTextBox.Text = "";
+            this.dataGridView1.DataSource = null;
             this.driverTableAdapter.Fill(this.taxiDataSet.Driver);
+            this.dataGridView1.DataSource = this.driverBindingSource;
         }
 
         private void btnUpdate_Click(object sender, EventArgs e)
@@ -119,7 +123,7 @@ namespace Taxi_Mail
                 System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand();
                 connection.Open();
                 command.Connection = connection;
-                command.Parameters.AddWithValue("@id", this.dataGridView1.CurrentRow.Cells[0].Value ?? DBNull.Value);
+                command.Parameters.AddWithValue("@id", this.dataGridView1.SelectedRows[0].Cells[0].Value ?? DBNull.Value);
                 command.CommandText = "DELETE FROM Driver\r\nWHERE     (id_Driver=@id ) ";
                 int num = command.ExecuteNonQuery();
                 if (num > 0)
@@ -127,7 +131,9 @@ namespace Taxi_Mail
                     MessageBox.Show("اطلاعات با موفقیت حذف شد");
                 }
                 connection.Close();
+                this.dataGridView1.DataSource = null;
                 this.driverTableAdapter.Fill(this.taxiDataSet.Driver);
+                this.dataGridView1.DataSource = this.driverBindingSource;
             }
         }
 
