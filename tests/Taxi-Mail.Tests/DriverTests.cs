@@ -18,6 +18,7 @@ namespace Taxi_Mail.Tests
     {
         private Driver form = new Driver();
         private string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+        private string[] boxes = { "name_DriverTextBox", "familiTextBox", "typeMachinTextBox", "modelMachinTextBox", "colorTextBox", "pelakTextBox", "commentTextBox" };
 
         public void Dispose()
         {
@@ -57,8 +58,7 @@ namespace Taxi_Mail.Tests
         public void RegisterInsertsTheDriverWithThePhoto()
         {
             this.form.Show();
-            string[] boxes = { "name_DriverTextBox", "familiTextBox", "typeMachinTextBox", "modelMachinTextBox", "colorTextBox", "pelakTextBox", "commentTextBox" };
-            foreach (string box in boxes)
+            foreach (string box in this.boxes)
             {
                 Field<TextBox>(this.form, box).Text = "راننده " + this.mark;
             }
@@ -66,15 +66,20 @@ namespace Taxi_Mail.Tests
             Assert.Equal("اطلاعات با موفقیت به ثبت رسید", this.MessageOf("btnInsert"));
             byte[] pic = (byte[]) Query("SELECT pic FROM Driver WHERE Comment = @v", "راننده " + this.mark);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, pic.Take(2).ToArray());
-            Assert.All(boxes, box => Assert.Equal("", Field<TextBox>(this.form, box).Text));
+            Assert.All(this.boxes, box => Assert.Equal("", Field<TextBox>(this.form, box).Text));
             Assert.Contains(this.Grid.Rows.Cast<DataGridViewRow>(), row => ("راننده " + this.mark).Equals(row.Cells[7].Value));
         }
 
         [Fact]
-        public void RegisterWithAFieldMissingWritesNothing()
+        public void RegisterWithAFieldOrThePhotoMissingWritesNothing()
         {
             this.form.Show();
             Field<TextBox>(this.form, "name_DriverTextBox").Text = this.mark;
+            Assert.Equal("مشخصات خود را کامل وارد نمایید", this.MessageOf("btnInsert"));
+            foreach (string box in this.boxes)
+            {
+                Field<TextBox>(this.form, box).Text = this.mark;
+            }
             Assert.Equal("مشخصات خود را کامل وارد نمایید", this.MessageOf("btnInsert"));
             Assert.Equal(0, Query("SELECT COUNT(*) FROM Driver WHERE Name_Driver = @v", this.mark));
         }

@@ -78,7 +78,7 @@ namespace Taxi_Mail
             System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["TaxiConnectionString"].ConnectionString);
             System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand();
             int num = 0;
-            if ((((((this.name_DriverTextBox.Text == "") || (this.familiTextBox.Text == "")) || ((this.typeMachinTextBox.Text == "") || (this.modelMachinTextBox.Text == ""))) || ((this.colorTextBox.Text == "") || (this.pelakTextBox.Text == ""))) || (this.commentTextBox.Text == "")))
+            if ((((((this.name_DriverTextBox.Text == "") || (this.familiTextBox.Text == "")) || ((this.typeMachinTextBox.Text == "") || (this.modelMachinTextBox.Text == ""))) || ((this.colorTextBox.Text == "") || (this.pelakTextBox.Text == ""))) || ((this.commentTextBox.Text == "") || (this.pictureBox1.Image == null))))
             {
                 MessageBox.Show("مشخصات خود را کامل وارد نمایید");
                 return;
