@@ -53,7 +53,6 @@ namespace Taxi_Mail
 
         private static byte[] ConvertImageToByteArray(Image imageToConvert, System.Drawing.Imaging.ImageFormat formatOfImage)
         {
-            byte[] buffer = null;
             try
             {
                 using (MemoryStream stream = new MemoryStream())
@@ -65,7 +64,7 @@ namespace Taxi_Mail
             catch (Exception)
             {
             }
-            return buffer;
+            return null;
         }
 
         private void btnCancel_Click(object sender, EventArgs e)
@@ -77,7 +76,6 @@ namespace Taxi_Mail
         {
             System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["TaxiConnectionString"].ConnectionString);
             System.Data.SqlClient.SqlCommand command = new System.Data.SqlClient.SqlCommand();
-            int num = 0;
             if ((((((this.name_DriverTextBox.Text == "") || (this.familiTextBox.Text == "")) || ((this.typeMachinTextBox.Text == "") || (this.modelMachinTextBox.Text == ""))) || ((this.colorTextBox.Text == "") || (this.pelakTextBox.Text == ""))) || ((this.commentTextBox.Text == "") || (this.pictureBox1.Image == null))))
             {
                 MessageBox.Show("مشخصات خود را کامل وارد نمایید");
@@ -94,8 +92,7 @@ namespace Taxi_Mail
             command.Parameters.AddWithValue("@pelak", this.pelakTextBox.Text);
             command.Parameters.AddWithValue("@comment", this.commentTextBox.Text);
             command.CommandText = "INSERT INTO Driver\r\n                      (Name_Driver, Famili, TypeMachin, ModelMachin, color, Pelak, Comment,pic)                      \r\n                 VALUES(@name,@famili,@typeMachin,@modelMachin,@color,@pelak,@comment,@img)";
-            num = command.ExecuteNonQuery();
-            if (num > 0)
+            if (command.ExecuteNonQuery() > 0)
             {
                 MessageBox.Show("اطلاعات با موفقیت به ثبت رسید");
             }
@@ -125,8 +122,7 @@ namespace Taxi_Mail
                 command.Connection = connection;
                 command.Parameters.AddWithValue("@id", this.dataGridView1.SelectedRows[0].Cells[0].Value ?? DBNull.Value);
                 command.CommandText = "DELETE FROM Driver\r\nWHERE     (id_Driver=@id ) ";
-                int num = command.ExecuteNonQuery();
-                if (num > 0)
+                if (command.ExecuteNonQuery() > 0)
                 {
                     MessageBox.Show("اطلاعات با موفقیت حذف شد");
                 }
@@ -147,7 +143,7 @@ namespace Taxi_Mail
                     Directory.CreateDirectory(path);
                 }
                 Random random = new Random();
-                string filename = random.Next(1, 0x186a0).ToString() + "." + Path.GetExtension(this.openFileDialog1.FileName);
+                string filename = random.Next(1, 100000).ToString() + "." + Path.GetExtension(this.openFileDialog1.FileName);
                 File.Copy(this.openFileDialog1.FileName, path + filename);
                 this.pictureBox1.Image = Image.FromFile(path + filename);
             }
